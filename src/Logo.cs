@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class Logo : MonoBehaviour
+{
+	public float RotSpeed = 20f;
+
+	private RectTransform _Trans;
+
+	private void Start()
+	{
+		_Trans = GetComponent<RectTransform>();
+	}
+
+	private void Update()
+	{
+		// The speed is in degrees per second; the negative z angle turns the logo clockwise.
+		float sA = Time.deltaTime * RotSpeed;
+		_Trans.Rotate(0f, 0f, -sA);
+	}
+}
