@@ -340,7 +340,7 @@ public class GameManager : Singleton<GameManager> {
             {
                 // The screen is blacked out instantly while the hint answer is prepared, so the
                 // player never sees that setup.
-                FadeManager.Instance.BlackOut(0f);
+                FadeManager.Instance.BlackOut(0f, null);
             }
 
             // Bonus stages skip the hint answer and start playing straight away; they also skip

@@ -160,9 +160,9 @@ public class PartsPanel : MonoBehaviour
 		if (Singleton<TutorialManager>.Instance.IsTutorial
 			&& Singleton<TutorialManager>.Instance.CurrentCmd == TutorialCommand.Cmd.TapPanel) {
 			var idx = (int)Singleton<TutorialManager>.Instance.CurrentParam;
-			// Only FullBlock for param 0 and HalfBlock for param 1 are tutorial targets; every
+			// Only Block for param 0 and HalfBlock for param 1 are tutorial targets; every
 			// other part stays blocked.
-			if (Parts == Define.Parts.FullBlock && idx == 0) {
+			if (Parts == Define.Parts.Block && idx == 0) {
 				return true;
 			} else if (Parts == Define.Parts.HalfBlock && idx == 1) {
 				return true;

@@ -7,6 +7,7 @@ public class Title : MonoBehaviour
     private void Start ()
     {
         Advertising.SetupIMobile();
+        Advertising.InitInterstitial();
         Singleton<Analytics>.Instance.SendScreen("Title");
         Singleton<SoundManager>.Instance.PlayBgm(0.5f);
 
@@ -34,7 +35,7 @@ public class Title : MonoBehaviour
     {
         // A press while a fade is running is dropped, so a double tap cannot stop the music twice
         // or start a second fade and scene load.
-        if (Singleton<FadeManager>.Instance.IsTransition == true) {
+        if (Singleton<FadeManager>.Instance.IsTransition == false) {
             return;
         }
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// ゴール
+/// </summary>
+public class PartsGoal : PartsBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 浮いたゴールの下を埋めるダミー
+/// </summary>
+public class PartsGoalDummy : PartsBase
+{
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// 部品の移動：置いた部品をタッチすると拾い上げ、置き直す操作にする
+/// </summary>
+public class PartsReplaceControler : MonoBehaviour
+{
+    private void Update()
+    {
+        var gm = Singleton<GameManager>.Instance;
+        if (!Input.GetMouseButtonDown(0) || !gm.IsEnableButton || gm.SelectParts != Define.Parts.None
+            || Singleton<TutorialManager>.Instance.IsTutorial)
+        {
+            return;
+        }
+
+        int x, y;
+        if (!CheckPartsBase.GetTouchCell(out x, out y))
+        {
+            return;
+        }
+
+        var data = CheckPartsBase.GetTopParts(x, y);
+        if (data == null)
+        {
+            return;
+        }
+
+        CheckPartsBase.RemoveParts(data);
+        gm.ReplaceCheckPartsObject(data.Object.GetComponent<PartsBase>(), () => gm.PartsPanelData.Dir, null);
+        gm.PartsPanelData.Dir = data.Dir;
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in for the MoPub ad network's Unity plug-in: MoPub, MoPubManager and MoPubAdPosition.
+// Nothing is shown; each call logs the ad and raises the events the game listens to.
+using System;
+using UnityEngine;
+
+public enum MoPubAdPosition
+{
+	BottomCenter,
+	Centered,
+}
+
+public class MoPub
+{
+	public static void createBanner(string adUnitId, MoPubAdPosition position)
+	{
+		Debug.Log("MoPub: banner " + adUnitId + " created at " + position + ", shown");
+	}
+
+	public static void showBanner(string adUnitId, bool shouldShow)
+	{
+		Debug.Log("MoPub: banner " + adUnitId + (shouldShow ? " shown" : " hidden"));
+	}
+
+	public static void requestInterstitialAd(string adUnitId, string keywords)
+	{
+		Debug.Log("MoPub: interstitial " + adUnitId + " requested");
+		MoPubManager.RaiseLoaded(adUnitId);
+	}
+
+	public static void showInterstitialAd(string adUnitId)
+	{
+		Debug.Log("MoPub: interstitial " + adUnitId + " shown");
+		MoPubManager.RaiseShownAndDismissed(adUnitId);
+	}
+}
+
+public class MoPubManager
+{
+	public static event Action<string> onInterstitialLoadedEvent;
+	public static event Action<string> onInterstitialShownEvent;
+	public static event Action<string> onInterstitialExpiredEvent;
+	public static event Action<string> onInterstitialDismissedEvent;
+	public static event Action<string> onInterstitialClickedEvent;
+
+	internal static void RaiseLoaded(string adUnitId)
+	{
+		if (onInterstitialLoadedEvent != null) onInterstitialLoadedEvent(adUnitId);
+	}
+
+	internal static void RaiseShownAndDismissed(string adUnitId)
+	{
+		if (onInterstitialShownEvent != null) onInterstitialShownEvent(adUnitId);
+		if (onInterstitialDismissedEvent != null) onInterstitialDismissedEvent(adUnitId);
+	}
+}

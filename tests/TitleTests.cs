@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+public class TitleTests
+{
+    [Fact]
+    public void StartFadesOutToStageSelectOnce()
+    {
+        var host = Play.Start();
+        Assert.Equal(1, Play.Count("Audio: play sound/bgm (loop)"));
+        Assert.True(Play.Logged("MoPub: banner YOUR_MOPUB_BANNER_ID created"));
+        Assert.Equal(1, Play.Count("Analytics: screen Title"));
+
+        host.Do("click Title/Start", "click Title/Start");
+        Assert.Equal(1, Play.Count("Audio: play sound/se_start"));
+        Assert.Equal(FadeManager.Fade.FadeOut, FadeManager.Instance.GetFade());
+        Assert.Equal("title", Engine.SceneName);
+
+        host.Do("wait 2");
+        Assert.Equal("stage_select", Engine.SceneName);
+        Assert.Equal(1, Play.Count("Audio: stop sound/bgm"));
+    }
+}
