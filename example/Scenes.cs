@@ -170,7 +170,7 @@ public static class Scenes
             var panel = go.AddComponent<PartsPanel>();
             panel.Parts = kind;
             var ev = go.AddComponent<GUIEvent>();
-            foreach (var f in typeof(GUIEvent).GetFields()) f.SetValue(ev, new UnityEvent());
+            foreach (var f in typeof(GUIEvent).GetFields()) if (f.FieldType == typeof(UnityEvent)) f.SetValue(ev, new UnityEvent());
             ev.eventPointerDown.AddListener(panel.OnTouchDown);
             ev.eventPointerUp.AddListener(panel.OnTouchRelease);
             ev.eventPointerExit.AddListener(panel.OnPointerExit);
@@ -192,7 +192,7 @@ public static class Scenes
         };
         Btn("Decide", operate.transform, gm.PartsPanelOperate.OnDecide);
         Btn("Cancel", operate.transform, gm.PartsPanelOperate.OnCancel);
-        var mesh = Obj("PartsPanelMesh", operate.transform).AddComponent<PartsPanelMesh>();
+        var mesh = Obj("PartsPanelMesh").AddComponent<PartsPanelMesh>();
         mesh.PartsMesh = new GameObject[(int)Define.Parts.Max];
         for (var kind = Define.Parts.HalfSlope; kind < Define.Parts.Goal; kind++)
         {

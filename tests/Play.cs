@@ -35,3 +35,42 @@ public static class Play
 
     public static bool Logged(string start) => Engine.Log.Any(l => l != null && l.StartsWith(start));
 }
+
+public static class Game
+{
+    public static GameManager Manager => UnityEngine.Object.FindObjectOfType<GameManager>();
+
+    /// <summary>Opens the game scene at a world or bonus stage, as stage select does, and waits for the fade-in.</summary>
+    public static void Open(int no)
+    {
+        GameManager.NextStageNo = no;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("game");
+        Host.Frames(60);
+    }
+
+    /// <summary>Puts the answer's parts, as ClearAsset.Load does.</summary>
+    public static void PutAnswer(ClearAsset.ClearData answer)
+    {
+        var fixedParts = GameObject.Find(Define.GO_NAME_PARTS_FIXED);
+        foreach (var p in answer.Parts)
+        {
+            var comp = PartsBase.Create(p.Parts, p.x, p.y, p.h, p.Dir);
+            comp.transform.SetParent(fixedParts.transform, true);
+            Manager.AddObjectForce(comp);
+        }
+        Host.Frames(1);
+    }
+
+    /// <summary>Starts the ball and runs until the clear or the failed dialog opens; true on clear.</summary>
+    public static bool Roll(int seconds = 8)
+    {
+        Manager.StartBall();
+        for (var i = 0; i < seconds * 60; i++)
+        {
+            Host.Frames(1);
+            if (Manager.ClearObject.gameObject.activeSelf) return true;
+            if (Manager.FailedObject.gameObject.activeSelf) return false;
+        }
+        throw new System.TimeoutException("the ball neither cleared nor failed");
+    }
+}

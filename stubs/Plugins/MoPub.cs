@@ -36,7 +36,21 @@ public class MoPub
 
 public class MoPubManager
 {
-	public static event Action<string> onInterstitialLoadedEvent;
+	static Action<string> _Loaded;
+	static string _Pending;
+
+	/// <summary>
+	/// An ad that loaded before anyone listened is reported to the first listener.
+	/// </summary>
+	public static event Action<string> onInterstitialLoadedEvent
+	{
+		add
+		{
+			_Loaded += value;
+			if (_Pending != null) RaiseLoaded(_Pending);
+		}
+		remove { _Loaded -= value; }
+	}
 	public static event Action<string> onInterstitialShownEvent;
 	public static event Action<string> onInterstitialExpiredEvent;
 	public static event Action<string> onInterstitialDismissedEvent;
@@ -44,7 +58,8 @@ public class MoPubManager
 
 	internal static void RaiseLoaded(string adUnitId)
 	{
-		if (onInterstitialLoadedEvent != null) onInterstitialLoadedEvent(adUnitId);
+		_Pending = _Loaded == null ? adUnitId : null;
+		if (_Loaded != null) _Loaded(adUnitId);
 	}
 
 	internal static void RaiseShownAndDismissed(string adUnitId)

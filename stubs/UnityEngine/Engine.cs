@@ -280,7 +280,11 @@ namespace UnityEngine
             var key = (c.GetType(), method);
             if (!_Methods.TryGetValue(key, out var m))
             {
-                m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                // A script's private message methods count in its base classes too.
+                for (var t = c.GetType(); m == null && t != null; t = t.BaseType)
+                {
+                    m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                }
                 _Methods[key] = m;
             }
             if (m == null) return false;
