@@ -8,7 +8,7 @@ public class TitleTests
     {
         var host = Play.Start();
         Assert.Equal(1, Play.Count("Audio: play sound/bgm (loop)"));
-        Assert.True(Play.Logged("MoPub: banner YOUR_MOPUB_BANNER_ID created"));
+        Assert.Contains(Engine.Log, l => l.StartsWith("MoPub: banner YOUR_MOPUB_BANNER_ID") && l.EndsWith("shown"));
         Assert.Equal(1, Play.Count("Analytics: screen Title"));
 
         host.Do("click Title/Start", "click Title/Start");
