@@ -115,8 +115,8 @@ public class Hint : MonoBehaviour
 
 	public void OnHint()
 	{
-		// ゲーム側操作ブロック
-		if (Singleton<GameManager>.Instance.IsGUI) {
+		// ゲーム側操作ブロック（ボーナスステージはヒント使用不可）
+		if (Singleton<GameManager>.Instance.IsGUI || Singleton<GameManager>.Instance.IsBonusStage) {
 			return;
 		}
 

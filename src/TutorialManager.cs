@@ -86,15 +86,21 @@ public class TutorialManager : Singleton<TutorialManager>
 
         Destroy(_Target);
         ++_Index;
-        if (_Index < _Commands.Count)
+        if (_Index < _Commands.Count - 1)
         {
             ShowTarget();
             return;
         }
 
-        // 終了を記録
-        IsTutorial = false;
-        Destroy(_Navi);
+        if (_Index == _Commands.Count)
+        {
+            IsTutorial = false;
+            Destroy(_Navi);
+            return;
+        }
+
+        // クリアしたら終了を記録し、最後のボタンを待つ
+        ShowTarget();
         if (Singleton<GameManager>.Instance.StageNo == 1)
         {
             Singleton<SaveManager>.Instance.Config.IsTutorial1 = true;

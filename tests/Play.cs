@@ -74,3 +74,32 @@ public static class Game
         throw new System.TimeoutException("the ball neither cleared nor failed");
     }
 }
+
+public static class Scene
+{
+    public static GameObject Find(string path) => GameObject.Find(path);
+
+    public static bool Active(string path) => GameObject.Find(path) != null;
+
+    public static string Text(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
+    public static bool Interactable(string path)
+    {
+        var b = GameObject.Find(path).GetComponent<UnityEngine.UI.Button>();
+        return b.interactable && b.enabled;
+    }
+
+    /// <summary>From the title through stage select into a world, as a player goes.</summary>
+    public static void ToWorld(Host host, int world)
+    {
+        host.Do("click Title/Start", "wait 2");
+        Game.Open(world);
+    }
+
+    public static void SaveTutorialsDone()
+    {
+        var save = Singleton<SaveManager>.Instance;
+        save.Config.IsTutorial1 = save.Config.IsTutorial2 = true;
+        save.Save();
+    }
+}
