@@ -103,3 +103,30 @@ public static class Scene
         save.Save();
     }
 }
+
+public static class Board
+{
+    /// <summary>A part put as a player's decided part.</summary>
+    public static void Put(Define.Parts kind, int x, int y, int h, Define.Direction dir)
+    {
+        var comp = PartsBase.Create(kind, x, y, h, dir);
+        comp.transform.SetParent(GameObject.Find(Define.GO_NAME_PARTS_FIXED).transform, true);
+        Game.Manager.AddObject(comp.SetData);
+        Host.Frames(1);
+    }
+
+    /// <summary>Starts the ball and lists the cells and directions "x,y,hD" it is in, in turn, until a dialog opens.</summary>
+    public static string Trace()
+    {
+        Game.Manager.StartBall();
+        var cells = new System.Collections.Generic.List<string>();
+        for (var i = 0; i < 600 && !Game.Manager.ClearObject.gameObject.activeSelf && !Game.Manager.FailedObject.gameObject.activeSelf; i++)
+        {
+            var ball = UnityEngine.Object.FindObjectOfType<Ball>();
+            var cell = ball.X + "," + ball.Y + "," + ball.H + ball.Dir.ToString()[0];
+            if (cells.Count == 0 || cells[cells.Count - 1] != cell) cells.Add(cell);
+            Host.Frames(1);
+        }
+        return string.Join(" ", cells) + (Game.Manager.ClearObject.gameObject.activeSelf ? " clear" : " failed");
+    }
+}
