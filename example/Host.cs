@@ -34,13 +34,13 @@ public class Host
                     return false;
                 case "click":
                     Click(Target(a[1]));
-                    Frames(1);
+                    Frames(2);
                     break;
                 case "down":
                 case "up":
                 case "exit":
                     Pointer(Target(a[1]), a[0]);
-                    Frames(1);
+                    Frames(2);
                     break;
                 case "drag":
                     Drag(Target(a[1]), Target(a[2]), F(a[3]), F(a[4]));

@@ -26,8 +26,9 @@ public class PartsReplaceControler : MonoBehaviour
             return;
         }
 
+        var parts = data.Object.GetComponent<PartsBase>();
         CheckPartsBase.RemoveParts(data);
-        gm.ReplaceCheckPartsObject(data.Object.GetComponent<PartsBase>(), () => gm.PartsPanelData.Dir, null);
+        gm.ReplaceCheckPartsObject(parts, () => gm.PartsPanelData.Dir, null);
         gm.PartsPanelData.Dir = data.Dir;
     }
 }

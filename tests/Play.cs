@@ -130,3 +130,16 @@ public static class Board
         return string.Join(" ", cells) + (Game.Manager.ClearObject.gameObject.activeSelf ? " clear" : " failed");
     }
 }
+
+public static class Hierarchy
+{
+    public static T GetComponentInChildrenOf<T>(this GameObject go) where T : class
+    {
+        foreach (Transform child in go.transform)
+        {
+            var c = child.gameObject.GetComponent<T>() ?? child.gameObject.GetComponentInChildrenOf<T>();
+            if (c != null) return c;
+        }
+        return null;
+    }
+}
