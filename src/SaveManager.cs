@@ -109,16 +109,17 @@ public class SaveManager : Singleton<SaveManager>
             Stage[no].IsClear = true;
         }
 
-        // 最新の解放ブロック
-        var block = BLOCK_START.Length - 1;
-        while (block > 0 && !Stage[BLOCK_START[block]].IsReleased)
+        // 次に開くブロック：ワールドかボーナスがまだ閉じている最初のブロック
+        var next = 1;
+        while (next < BLOCK_START.Length && IsOpenBlock(next))
         {
-            --block;
+            ++next;
         }
 
-        if (block + 1 < BLOCK_START.Length && IsClearBlock(block))
+        // その前の最新の解放ブロックを全てクリアしたら開く
+        if (next < BLOCK_START.Length && IsClearBlock(next - 1))
         {
-            for (var id = BLOCK_START[block + 1]; id <= BlockEnd(block + 1); id++)
+            for (var id = BLOCK_START[next]; id <= BlockEnd(next); id++)
             {
                 if (!Stage[id].IsReleased)
                 {
@@ -131,7 +132,7 @@ public class SaveManager : Singleton<SaveManager>
                 }
             }
 
-            foreach (var bonus in BLOCK_BONUS[block + 1])
+            foreach (var bonus in BLOCK_BONUS[next])
             {
                 if (!BonusStage[bonus].IsReleased)
                 {
@@ -153,6 +154,25 @@ public class SaveManager : Singleton<SaveManager>
     public static int BlockEnd(int block)
     {
         return block + 1 < BLOCK_START.Length ? BLOCK_START[block + 1] - 1 : Define.MAX_STAGE;
+    }
+
+    private bool IsOpenBlock(int block)
+    {
+        for (var id = BLOCK_START[block]; id <= BlockEnd(block); id++)
+        {
+            if (!Stage[id].IsReleased)
+            {
+                return false;
+            }
+        }
+        foreach (var bonus in BLOCK_BONUS[block])
+        {
+            if (!BonusStage[bonus].IsReleased)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     private bool IsClearBlock(int block)
