@@ -90,7 +90,7 @@ namespace UnityEngine.UI
                 var perLine = Math.Max(1, (int)((rectTransform?.rect.width ?? 100f) / (fontSize * 0.5f)));
                 var lines = 0;
                 foreach (var line in text.Split('\n')) lines += Math.Max(1, (line.Length + perLine - 1) / perLine);
-                return lines * fontSize * 1.4f;
+                return lines * fontSize * 1.2f;
             }
         }
     }
