@@ -349,8 +349,8 @@ public static class Scenes
             Prefab(path, () =>
             {
                 var go = k == Define.Parts.LightBlock ? Parts<PartsLightBlock>(Path.GetFileName(path), k) : Parts<PartsBase>(Path.GetFileName(path), k);
-                if (k == Define.Parts.Arrow) go.AddComponent<StageMaterial>().Type = global::StageMaterial.Kind.Arrow;
-                if (k == Define.Parts.Dash) go.AddComponent<StageMaterial>().Type = global::StageMaterial.Kind.Conveyor;
+                if (k == Define.Parts.Arrow) Mesh("plate", go.transform).AddComponent<StageMaterial>().Type = global::StageMaterial.Kind.Arrow;
+                if (k == Define.Parts.Dash) Mesh("plate", go.transform).AddComponent<StageMaterial>().Type = global::StageMaterial.Kind.Conveyor;
                 return go;
             });
         }

@@ -23,6 +23,8 @@ public class GameSceneTests
         Assert.True(Scene.Active("stage/floor/goal/gate"));
         Assert.False(Scene.Active("stage/floor/Floor_normal43"));
         Assert.True(Scene.Active("stage/floor/Floor_normal44"));
+        Assert.Equal(Define.PathStageMaterial[(int)Define.StageColor.Blue], Scene.Find("stage/wall_right/wall10").GetComponent<Renderer>().material.name);
+        Assert.Equal(Define.PathStageMaterial[(int)Define.StageColor.Blue], Scene.Find("stage/floor/Floor_normal00").GetComponent<Renderer>().material.name);
         var ball = Object.FindObjectOfType<Ball>();
         Assert.Equal((0, 6, 0, Define.Direction.Down), (ball.X, ball.Y, ball.H, ball.Dir));
         Assert.Equal(new Vector3(0.5f, 0f, 7f).ToString(), ball.transform.position.ToString());
@@ -30,6 +32,7 @@ public class GameSceneTests
         // Reset takes a placed part away and fills the stock again.
         host.Do("click Hud/Footer/PartsPanelSelect/Dash", "cell 0 5", "click Hud/Footer/PartsPanelOperate/Decide");
         Assert.True(Game.Manager.IsSetObject(0, 5, 0));
+        Assert.Equal(Define.PathStageConveyorTex[(int)Define.StageColor.Blue], Game.Manager.GetParts(0, 5, 0).Object.transform.FindChild("plate").GetComponent<Renderer>().material.mainTexture.name);
         host.Do("click Hud/Footer/Reset", "wait 0.1");
         Assert.False(Game.Manager.IsSetObject(0, 5, 0));
         Assert.Equal("1", Scene.Text("Hud/Footer/PartsPanelSelect/Dash/num"));
