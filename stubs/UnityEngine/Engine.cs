@@ -29,8 +29,6 @@ namespace UnityEngine
         /// <summary>The scene's objects, kept ones too, in creation order.</summary>
         public static IReadOnlyList<GameObject> SceneObjects => Objects;
 
-        public static int FrameCount { get; private set; }
-
         public static string SceneName { get; private set; }
 
         public static void RegisterScene(string name, Action builder) => _Scenes[name] = builder;
@@ -81,7 +79,6 @@ namespace UnityEngine
         /// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI, then the end of the frame.</summary>
         public static void Frame()
         {
-            FrameCount++;
             var live = Behaviours();
             foreach (var b in live)
             {

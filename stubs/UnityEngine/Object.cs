@@ -52,11 +52,6 @@ namespace UnityEngine
             return original is Component c ? go.GetComponent(c.GetType()) : go;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate(original, (original as GameObject ?? (original as Component).gameObject).transform.position, Quaternion.identity);
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             return Engine.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
@@ -252,8 +247,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform Find(string path) => FindChild(path);
 
         public IEnumerator GetEnumerator() => _Children.ToList().GetEnumerator();
     }
