@@ -48,6 +48,9 @@ public static class Game
         Host.Frames(60);
     }
 
+    /// <summary>The bonus stages' answers, which the game does not ship.</summary>
+    public static ClearAsset BonusAnswers => JsonUtility.FromJson<ClearAsset>(System.IO.File.ReadAllText("bonus_clear.json"));
+
     /// <summary>Puts the answer's parts, as ClearAsset.Load does.</summary>
     public static void PutAnswer(ClearAsset.ClearData answer)
     {

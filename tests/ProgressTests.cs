@@ -23,11 +23,11 @@ public class ProgressTests
         }
     }
 
-    /// <summary>Plays a world with its answer until the clear dialog opens.</summary>
+    /// <summary>Plays a world or bonus stage with its answer until the clear dialog opens.</summary>
     static void ClearWorld(int world)
     {
         Game.Open(world);
-        Game.PutAnswer(Game.Manager.ClearData.Stage[world]);
+        Game.PutAnswer(world > Define.BONUS_STAGE_INDEX ? Game.BonusAnswers.Stage[world - Define.BONUS_STAGE_INDEX] : Game.Manager.ClearData.Stage[world]);
         Assert.True(Game.Roll());
         Host.Frames(2);
     }
@@ -118,10 +118,7 @@ public class ProgressTests
         Assert.False(Save.Config.IsReview);
         Assert.False(Play.Logged("Plugins: open store page"));
 
-        Game.Open(Define.BONUS_STAGE_INDEX + 4);
-        Game.PutAnswer(JsonUtility.FromJson<ClearAsset>(System.IO.File.ReadAllText("bonus_clear.json")).Stage[4]);
-        Assert.True(Game.Roll());
-        Host.Frames(2);
+        ClearWorld(Define.BONUS_STAGE_INDEX + 4);
         Assert.Equal(Define.TEXT_REVIEW[2, 0], Scene.Text("Review/Box/Comment"));
         host.Do("click Review/Box/ButtonR");
 
@@ -157,10 +154,7 @@ public class ProgressTests
         Assert.False(Scene.Interactable("Clear/SelectPanel/Next"));
         ClearWorld(100);
         Assert.False(Scene.Interactable("Clear/SelectPanel/Next"));
-        Game.Open(Define.BONUS_STAGE_INDEX + 1);
-        Game.PutAnswer(JsonUtility.FromJson<ClearAsset>(System.IO.File.ReadAllText("bonus_clear.json")).Stage[1]);
-        Assert.True(Game.Roll());
-        Host.Frames(2);
+        ClearWorld(Define.BONUS_STAGE_INDEX + 1);
         Assert.False(Scene.Interactable("Clear/SelectPanel/Next"));
     }
 

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,7 +9,7 @@ public class StageDataTests
     {
         var host = Play.Start();
         host.Do("click Title/Debug/DebugSaveAllOpen");
-        var bonus = JsonUtility.FromJson<ClearAsset>(File.ReadAllText("bonus_clear.json"));
+        var bonus = Game.BonusAnswers;
         var stages = Enumerable.Range(1, Define.MAX_STAGE).Concat(Enumerable.Range(Define.BONUS_STAGE_INDEX + 1, Define.MAX_BONUS_STAGE));
         foreach (var no in stages)
         {
