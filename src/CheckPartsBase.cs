@@ -204,9 +204,11 @@ public class CheckPartsBase : MonoBehaviour
             comp.OnEraseObject();
         }
 
+        // RemoveObject clears data.Object, so the upper level is matched by the part's own object
         var gm = Singleton<GameManager>.Instance;
         gm.RemoveObject(data.x, data.y, data.h);
-        if (gm.GetParts(data.x, data.y, data.h + 1) != null && gm.GetParts(data.x, data.y, data.h + 1).Object == data.Object)
+        var upper = gm.GetParts(data.x, data.y, data.h + 1);
+        if (upper != null && upper.Object == comp.gameObject)
         {
             gm.RemoveObject(data.x, data.y, data.h + 1);
         }

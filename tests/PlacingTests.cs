@@ -78,6 +78,11 @@ public class PlacingTests
 
         Game.Open(1);
         Assert.Equal(-1, new GameObject().AddComponent<CheckPartsHalfBlock>().GetSetHeight(2, 4));
+
+        // Taking a two-level part away frees both its levels.
+        Board.Put(Define.Parts.Block, 0, 0, 0, Define.Direction.Down);
+        CheckPartsBase.RemoveParts(Game.Manager.GetParts(0, 0, 0));
+        Assert.False(Game.Manager.IsSetObject(0, 0, 1));
     }
 
     [Fact]

@@ -272,7 +272,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> _Methods = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Calls a script's message method; an exception is printed and the frame goes on.</summary>
-        internal static bool Call(Component c, string method, bool withArgs = false)
+        internal static bool Call(Component c, string method)
         {
             var key = (c.GetType(), method);
             if (!_Methods.TryGetValue(key, out var m))

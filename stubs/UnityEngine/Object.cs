@@ -144,7 +144,7 @@ namespace UnityEngine
             var found = false;
             foreach (var c in _Components.ToArray())
             {
-                found |= Engine.Call(c, methodName, true);
+                found |= Engine.Call(c, methodName);
             }
             if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
