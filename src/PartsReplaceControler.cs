@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -26,9 +27,11 @@ public class PartsReplaceControler : MonoBehaviour
             return;
         }
 
+        // 拾った部品の向きは、その種類の在庫の向きで持つ（選択が解除されても残る）
         var parts = data.Object.GetComponent<PartsBase>();
+        var stock = gm.PartsList.First(q => q.parts == parts.GetParts);
         CheckPartsBase.RemoveParts(data);
-        gm.ReplaceCheckPartsObject(parts, () => gm.PartsPanelData.Dir, null);
-        gm.PartsPanelData.Dir = data.Dir;
+        gm.ReplaceCheckPartsObject(parts, () => stock.Dir, null);
+        stock.Dir = data.Dir;
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -90,8 +91,8 @@ public class PlacingTests
     {
         var host = Play.Start();
         Scene.ToWorld(host, 66);
-        host.Do("click TutorialGimmick/Close", "click " + Panels + "LightBlock", "cell 3 5", "click Hud/Footer/PartsPanelOperate/Decide",
-            "cell 3 3", "click Hud/Footer/PartsPanelOperate/Decide");
+        host.Do("click TutorialGimmick/Close", "click " + Panels + "LightBlock", "cell 3 3", "click Hud/Footer/PartsPanelOperate/Decide",
+            "cell 3 5", "click Hud/Footer/PartsPanelOperate/Decide");
         Assert.Equal(Define.Parts.LightBridge, Game.Manager.GetParts(3, 4, 0).Parts);
 
         host.Do("cell 3 3");
@@ -113,5 +114,20 @@ public class PlacingTests
         host.Do("click Hud/Footer/Delete", "cell 1 5", "click Hud/Footer/Delete", "cell 1 5");
         Assert.True(Game.Manager.GetParts(1, 5, 0).IsStageObject);
         Assert.Equal(Define.Parts.None, Game.Manager.SelectParts);
+    }
+
+    [Fact]
+    public void AMovedPartIsPutByStartWithoutDecide()
+    {
+        var host = Play.Start();
+        Scene.ToWorld(host, 8);
+        host.Do("click " + Panels + "Slope", "cell 2 2", "click Hud/Footer/PartsPanelOperate/Decide",
+            "cell 2 2", "cell 1 4", "swipe 540 100 540 400", "click Hud/Footer/Start");
+        var put = Game.Manager.GetParts(1, 4, 0);
+        Assert.Equal((Define.Parts.Slope, Define.Direction.Up), (put.Parts, put.Dir));
+        Assert.Equal(0, Game.Manager.PartsList.Single(p => p.parts == Define.Parts.Slope).num);
+        Assert.False(Play.Logged("Object reference"));
+        host.Do("wait 4");
+        Assert.True(Game.Manager.ClearObject.gameObject.activeSelf);
     }
 }

@@ -201,7 +201,7 @@ namespace UnityEngine
             go._Components.Clear();
             foreach (var c in src._Components)
             {
-                var cc = (Component)c.CloneShallow();
+                var cc = CopyComponent(c);
                 cc.OnCopied();
                 go.Attach(cc);
                 map[c] = cc;
@@ -216,6 +216,54 @@ namespace UnityEngine
             go.transform.SetParent(parent, false);
             foreach (Transform child in src.transform) CopyTree(child.gameObject, go.transform, map);
             return go;
+        }
+
+        /// <summary>
+        /// As in the engine, a script's copy gets only its serialized fields (the public ones, lists and
+        /// serializable classes copied); its other fields start from their initializers.
+        /// </summary>
+        static Component CopyComponent(Component c)
+        {
+            var type = c.GetType();
+            if (type.Assembly == typeof(Object).Assembly) return (Component)c.CloneShallow();
+            var copy = (Component)Activator.CreateInstance(type, true);
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (t.Assembly == typeof(Object).Assembly) f.SetValue(copy, f.GetValue(c));
+                    else if (f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && Serialized(f.GetValue(c), out var v)) f.SetValue(copy, v);
+                }
+            }
+            return copy;
+        }
+
+        static bool Serialized(object value, out object copy)
+        {
+            copy = value;
+            var type = value?.GetType();
+            if (value == null || value is string || value is Object || value is Events.UnityEventBase || type.IsValueType) return true;
+            if (value is Array array)
+            {
+                var a = (Array)array.Clone();
+                for (var i = 0; i < a.Length; i++) a.SetValue(Serialized(a.GetValue(i), out var e) ? e : null, i);
+                copy = a;
+                return true;
+            }
+            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var l = (IList)Activator.CreateInstance(type);
+                foreach (var item in list) l.Add(Serialized(item, out var e) ? e : null);
+                copy = l;
+                return true;
+            }
+            if (!type.IsSerializable || value is Delegate || type.Namespace?.StartsWith("System") == true) return false;
+            copy = Activator.CreateInstance(type, true);
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (!f.IsNotSerialized && !f.IsInitOnly && Serialized(f.GetValue(value), out var v)) f.SetValue(copy, v);
+            }
+            return true;
         }
 
         static IEnumerable<FieldInfo> AllFields(Type t)
