@@ -89,23 +89,9 @@ public class Ball : MonoBehaviour
             Dir = _TurnDir;
         }
 
-        var data = Singleton<GameManager>.Instance.GetParts(X, Y, H);
-        if (data != null && !_IsBounce)
+        if (!_IsBounce)
         {
-            switch (data.Parts)
-            {
-                case Define.Parts.Arrow:
-                case Define.Parts.Dash:
-                    Dir = data.Dir;
-                    break;
-
-                case Define.Parts.Switch:
-                    foreach (var block in FindObjectsOfType<PartsSwitchBlock>())
-                    {
-                        block.Open();
-                    }
-                    break;
-            }
+            Effect();
         }
 
         if (!IsHeld(X, Y, H))
@@ -116,6 +102,33 @@ public class Ball : MonoBehaviour
         }
 
         Plan(true);
+    }
+
+    /// <summary>
+    /// 乗った部品の効果：矢印・コンベアは向き、スイッチはスイッチブロックを開く
+    /// </summary>
+    private void Effect()
+    {
+        var data = Singleton<GameManager>.Instance.GetParts(X, Y, H);
+        if (data == null)
+        {
+            return;
+        }
+
+        switch (data.Parts)
+        {
+            case Define.Parts.Arrow:
+            case Define.Parts.Dash:
+                Dir = data.Dir;
+                break;
+
+            case Define.Parts.Switch:
+                foreach (var block in FindObjectsOfType<PartsSwitchBlock>())
+                {
+                    block.Open();
+                }
+                break;
+        }
     }
 
     /// <summary>
@@ -255,6 +268,7 @@ public class Ball : MonoBehaviour
                 pos.y = H * 0.5f;
                 transform.position = pos;
                 _IsFalling = false;
+                Effect();
                 Plan(true);
                 return;
             }

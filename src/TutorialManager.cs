@@ -99,9 +99,15 @@ public class TutorialManager : Singleton<TutorialManager>
             return;
         }
 
-        // クリアしたら終了を記録し、最後のボタンを待つ
+        // 最後のボタンを待つ。終了はワールドをクリアしたときだけ記録する（落ちたら次に入ったときにやり直す）
         ShowTarget();
-        if (Singleton<GameManager>.Instance.StageNo == 1)
+        var no = Singleton<GameManager>.Instance.StageNo;
+        if (!Singleton<SaveManager>.Instance.Stage[no].IsClear)
+        {
+            return;
+        }
+
+        if (no == 1)
         {
             Singleton<SaveManager>.Instance.Config.IsTutorial1 = true;
         }

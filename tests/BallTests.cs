@@ -76,6 +76,7 @@ public class BallTests
     [InlineData(8, "Elevator 1 4 0 Right", "1,6,2D 1,5,2D 1,4,0R 2,4,0R")]
     [InlineData(8, "HalfSlope 1 4 1 Up", "1,5,2D 1,4,1D 1,4,0D")]
     [InlineData(66, "LightBlock 3 3 0 Down,LightBlock 3 5 0 Down", "3,6,1D 3,5,1D 3,4,1D 3,3,1D")]
+    [InlineData(8, "Arrow 1 4 0 Right", "1,4,1D 1,4,0R 2,4,0R")]
     public void PartsSteerTheBallByTheirRule(int world, string parts, string cells)
     {
         Play.Start();

@@ -9,7 +9,14 @@ public class TutorialTests
     public void Worlds1And2LeadStepByStepOnce()
     {
         var host = Play.Start();
-        host.Do("click Title/Start", "wait 2", "click StageSelect/scroll_area/scroll/content/page0/world1", "click StageSelect/Confirm/Box/ButtonL", "wait 2");
+        const string ToWorld1 = "click StageSelect/scroll_area/scroll/content/page0/world1";
+        host.Do("click Title/Start", "wait 2", ToWorld1, "click StageSelect/Confirm/Box/ButtonL", "wait 2");
+
+        // A fall does not end the tutorial: it runs again on the next entry.
+        host.Do("click " + Panels + "Block", "cell 2 5", "click Hud/Footer/PartsPanelOperate/Decide", "click Hud/Footer/Reset",
+            "click Hud/Footer/Start", "wait 3", "click Hud/Header/Return", "wait 2");
+        Assert.Contains("\"IsTutorial1\":false", System.IO.File.ReadAllText(System.IO.Path.Combine(Play.SaveDir, "savedata.bin")));
+        host.Do(ToWorld1, "click StageSelect/Confirm/Box/ButtonL", "wait 2");
         var tutorial = Singleton<TutorialManager>.Instance;
         Assert.True(tutorial.IsTutorial);
         Assert.True(Scene.Active("TutorialManager/RedPartsPanel"));
