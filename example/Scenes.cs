@@ -206,7 +206,7 @@ public static class Scenes
         hint.Header = (RectTransform)header.transform;
         hint.StageNumber = (RectTransform)number.transform;
         hint.Footer = (RectTransform)footer.transform;
-        hint.Bg = UI("Bg", hint.transform, false);
+        hint.Bg = UI("Bg", UI("Back", hint.transform, false).transform);
         hint.Step1 = UI("Step1", hint.transform, false);
         Btn("Watch", hint.Step1.transform, hint.OnWatch);
         Btn("Close", hint.Step1.transform, hint.OnClose);

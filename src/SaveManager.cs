@@ -41,7 +41,7 @@ public class SaveManager : Singleton<SaveManager>
     /// </summary>
     public static readonly int[][] BLOCK_BONUS =
     {
-        new int[0], new int[0], new[] { 1, 2 }, new[] { 3 }, new[] { 4 }, new[] { 5 },
+        new int[0], new[] { 1 }, new[] { 2 }, new[] { 3 }, new[] { 4 }, new[] { 5 },
         new[] { 6 }, new[] { 7 }, new[] { 8 }, new int[0], new int[0],
     };
 

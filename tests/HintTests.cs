@@ -20,7 +20,7 @@ public class HintTests
         Assert.NotNull(Game.Manager.Hint.AnswerTex);
 
         host.Do("click TutorialGimmick/Close", "click Hud/Header/Hint");
-        Assert.True(Scene.Active("Hint/Step1"));
+        Assert.True(Scene.Active("Hint/Step1") && Game.Manager.Hint.Bg.activeInHierarchy);
         Assert.True(Game.Manager.IsGUI);
         host.Do("click Hint/Step1/Watch");
         Assert.True(Play.Logged("Video: "));
@@ -46,7 +46,7 @@ public class HintTests
         var host = Play.Start();
         Game.Open(7);
         host.Do("click Hud/Footer/Start", "wait 3", "click Failed/Hint");
-        Assert.False(Scene.Active("Failed/IconAd"));
+        Assert.False(Scene.Active("Failed/IconAd") || Game.Manager.Hint.Bg.activeInHierarchy);
         host.Do("click Hint/Step1/Close");
         Assert.True(Scene.Active("Failed/IconAd"));
 

@@ -89,7 +89,7 @@ public class ProgressTests
         {
             Save.ClearStage(no, out var start, out var end);
             if (start >= 0) opened.Add(no + ":" + start + "-" + end);
-            if (no == 19) Assert.Equal(new[] { false, true, true, false }, Save.BonusStage.Take(4).Select(b => b.IsReleased));
+            if (no == 1) Assert.Equal(new[] { false, true, false }, Save.BonusStage.Take(3).Select(b => b.IsReleased));
         }
         Assert.Equal("1:2-2 2:3-20 20:21-30 30:31-40 40:41-50 50:51-60 60:61-70 70:71-80 80:81-90 90:91-100", string.Join(" ", opened));
         Assert.All(Save.BonusStage.Skip(1), b => Assert.True(b.IsReleased));
@@ -101,7 +101,7 @@ public class ProgressTests
         for (var id = 3; id <= 20; id++) Save.Stage[id].IsReleased = true;
         Save.ClearStage(1, out _, out _);
         Save.ClearStage(2, out var s2, out var e2);
-        Assert.Equal((1, -1), (s2, e2));
+        Assert.Equal((2, -1), (s2, e2));
         Save.ClearStage(Define.BONUS_STAGE_INDEX + 1, out _, out _);
         Assert.True(File().BonusStage[1].IsClear);
     }

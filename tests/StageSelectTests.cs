@@ -49,9 +49,9 @@ public class StageSelectTests
         host.Do("click " + Content + "page0/world5/release");
         Assert.Equal(string.Format(Define.TEXT_BONUS_RELEASE, 2, 2, 1), Scene.Text("StageSelect/Release/Box/Comment"));
         for (var page = 0; page < 10; page++) host.Do("drag " + Scroll + " " + Content + "page" + page + " -500 0");
-        host.Do("click " + Content + "page10/bonus3/release");
-        Assert.Equal(string.Format(Define.TEXT_BONUS_RELEASE, 3, 20, 18), Scene.Text("StageSelect/Release/Box/Comment"));
-        Assert.Equal(Define.TEXT_BONUS_TITLE + " 3", Scene.Text(Content + "page10/bonus3/bonus/title"));
+        host.Do("click " + Content + "page10/bonus1/release");
+        Assert.Equal(string.Format(Define.TEXT_BONUS_RELEASE, 1, 1, 1), Scene.Text("StageSelect/Release/Box/Comment"));
+        Assert.Equal(Define.TEXT_BONUS_TITLE + " 1", Scene.Text(Content + "page10/bonus1/bonus/title"));
     }
 
     [Fact]
