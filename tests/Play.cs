@@ -31,6 +31,9 @@ public static class Play
         foreach (var c in commands) host.Run(c);
     }
 
+    /// <summary>The save data as written to the save file.</summary>
+    public static SaveManager.SaveData SaveFile() => JsonUtility.FromJson<SaveManager.SaveData>(File.ReadAllText(Define.SAVE_FILE));
+
     public static int Count(string line) => Engine.Log.Count(l => l == line);
 
     public static bool Logged(string start) => Engine.Log.Any(l => l != null && l.StartsWith(start));

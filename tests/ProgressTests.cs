@@ -7,8 +7,6 @@ public class ProgressTests
 {
     static SaveManager Save => Singleton<SaveManager>.Instance;
 
-    static SaveManager.SaveData File() => JsonUtility.FromJson<SaveManager.SaveData>(System.IO.File.ReadAllText(Define.SAVE_FILE));
-
     /// <summary>Worlds 1 to released open, with their blocks' bonus stages, and 1 to cleared clear; the config stays.</summary>
     static void Progress(int cleared, int released)
     {
@@ -39,8 +37,8 @@ public class ProgressTests
         Scene.SaveTutorialsDone();
         Scene.ToWorld(host, 1);
         host.Do("click Hud/Footer/PartsPanelSelect/Block", "cell 2 5", "click Hud/Footer/PartsPanelOperate/Decide", "click Hud/Footer/Start", "wait 2");
-        Assert.True(File().Stage[1].IsClear);
-        Assert.True(File().Stage[2].IsReleased);
+        Assert.True(Play.SaveFile().Stage[1].IsClear);
+        Assert.True(Play.SaveFile().Stage[2].IsReleased);
         Assert.True(Play.Logged("MoPub: interstitial YOUR_MOPUB_INTERSTITIAL_ID shown"));
         Assert.Equal(Define.TEXT_POPUP_STAGE_RELEASE, Scene.Text("ReleaseStagePopup/Box/Comment"));
         host.Do("click ReleaseStagePopup/Box/ButtonL");
@@ -103,7 +101,7 @@ public class ProgressTests
         Save.ClearStage(2, out var s2, out var e2);
         Assert.Equal((2, -1), (s2, e2));
         Save.ClearStage(Define.BONUS_STAGE_INDEX + 1, out _, out _);
-        Assert.True(File().BonusStage[1].IsClear);
+        Assert.True(Play.SaveFile().BonusStage[1].IsClear);
     }
 
     [Fact]
@@ -128,7 +126,7 @@ public class ProgressTests
         Assert.False(Scene.Active("ReleaseStagePopup"));
         host.Do("click Review/Box/ButtonL", "wait 0.1");
         Assert.True(Play.Logged("Plugins: open store page"));
-        Assert.True(File().Config.IsReview);
+        Assert.True(Play.SaveFile().Config.IsReview);
         Assert.True(Scene.Active("ReleaseStagePopup"));
 
         Progress(6, 20);
@@ -174,14 +172,14 @@ public class ProgressTests
     {
         var host = Play.Start();
         host.Do("click Title/Debug/DebugSaveAllClear");
-        Assert.True(File().Stage.Skip(1).All(s => s.IsClear && s.IsHint) && File().BonusStage.Skip(1).All(s => s.IsClear));
+        Assert.True(Play.SaveFile().Stage.Skip(1).All(s => s.IsClear && s.IsHint) && Play.SaveFile().BonusStage.Skip(1).All(s => s.IsClear));
         host.Do("click Title/Debug/DebugSaveAllOpen");
-        Assert.True(File().Stage.Skip(1).All(s => s.IsReleased && !s.IsClear) && File().Config.IsTutorial2);
+        Assert.True(Play.SaveFile().Stage.Skip(1).All(s => s.IsReleased && !s.IsClear) && Play.SaveFile().Config.IsTutorial2);
         host.Do("click Title/Debug/DebugSaveUnder75");
-        Assert.Equal(75, File().Stage.Count(s => s.IsReleased));
+        Assert.Equal(75, Play.SaveFile().Stage.Count(s => s.IsReleased));
         host.Do("click Title/Debug/DebugSaveTutorialClear");
-        Assert.Equal((20, 2, 2), (File().Stage.Count(s => s.IsReleased), File().Stage.Count(s => s.IsClear), File().BonusStage.Count(s => s.IsReleased)));
+        Assert.Equal((20, 2, 2), (Play.SaveFile().Stage.Count(s => s.IsReleased), Play.SaveFile().Stage.Count(s => s.IsClear), Play.SaveFile().BonusStage.Count(s => s.IsReleased)));
         host.Do("click Title/Debug/DebugSaveInit");
-        Assert.Equal((1, false), (File().Stage.Count(s => s.IsReleased), File().Config.IsTutorial1));
+        Assert.Equal((1, false), (Play.SaveFile().Stage.Count(s => s.IsReleased), Play.SaveFile().Config.IsTutorial1));
     }
 }

@@ -15,7 +15,7 @@ public class TutorialTests
         // A fall does not end the tutorial: it runs again on the next entry.
         host.Do("click " + Panels + "Block", "cell 2 5", "click Hud/Footer/PartsPanelOperate/Decide", "click Hud/Footer/Reset",
             "click Hud/Footer/Start", "wait 3", "click Hud/Header/Return", "wait 2");
-        Assert.Contains("\"IsTutorial1\":false", System.IO.File.ReadAllText(System.IO.Path.Combine(Play.SaveDir, "savedata.bin")));
+        Assert.False(Play.SaveFile().Config.IsTutorial1);
         host.Do(ToWorld1, "click StageSelect/Confirm/Box/ButtonL", "wait 2");
         var tutorial = Singleton<TutorialManager>.Instance;
         Assert.True(tutorial.IsTutorial);

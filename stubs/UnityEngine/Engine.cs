@@ -227,15 +227,21 @@ namespace UnityEngine
             var type = c.GetType();
             if (type.Assembly == typeof(Object).Assembly) return (Component)c.CloneShallow();
             var copy = (Component)Activator.CreateInstance(type, true);
-            for (var t = type; t != null; t = t.BaseType)
+            for (var t = type.BaseType; t != null; t = t.BaseType)
             {
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (t.Assembly == typeof(Object).Assembly) f.SetValue(copy, f.GetValue(c));
-                    else if (f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && Serialized(f.GetValue(c), out var v)) f.SetValue(copy, v);
-                }
+                if (t.Assembly != typeof(Object).Assembly) continue;
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(copy, f.GetValue(c));
             }
+            CopySerialized(c, copy);
             return copy;
+        }
+
+        static void CopySerialized(object from, object to)
+        {
+            foreach (var f in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (!f.IsNotSerialized && !f.IsInitOnly && Serialized(f.GetValue(from), out var v)) f.SetValue(to, v);
+            }
         }
 
         static bool Serialized(object value, out object copy)
@@ -259,10 +265,7 @@ namespace UnityEngine
             }
             if (!type.IsSerializable || value is Delegate || type.Namespace?.StartsWith("System") == true) return false;
             copy = Activator.CreateInstance(type, true);
-            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                if (!f.IsNotSerialized && !f.IsInitOnly && Serialized(f.GetValue(value), out var v)) f.SetValue(copy, v);
-            }
+            CopySerialized(value, copy);
             return true;
         }
 
