@@ -293,6 +293,8 @@ public class GameManager : Singleton<GameManager> {
         // CreateGoal add their entries to it through AddObject.
         SetObject();
         CreateStage();
+        // CreateTunnel skips tunnels already built, so their passed flags and look are reset here.
+        ResetTunnel();
         // Runs after CreateStage, so SetFloor also removes floor tiles the stage build did not
         // remove already.
         SetFloor();
@@ -841,6 +843,9 @@ public class GameManager : Singleton<GameManager> {
                 PartsSwitchBlock switch_block = _GoalComp.GetComponent<PartsSwitchBlock>();
                 if (switch_block)
                 {
+                    // The old goal's entries (the block and its upper level) make way for the new one.
+                    RemoveObject(GetParts(setting_data.Goal.x, setting_data.Goal.y, setting_data.Goal.h));
+                    RemoveObject(GetParts(setting_data.Goal.x, setting_data.Goal.y, setting_data.Goal.h + 1));
                     switch_block.Set(setting_data.Goal.x, setting_data.Goal.y, setting_data.Goal.h);
                     switch_block.SetData.IsStageObject = true;
                     AddObject(switch_block.SetData);

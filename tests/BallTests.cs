@@ -59,6 +59,8 @@ public class BallTests
         Assert.True(Scene.Active("stage/set/stage_switch(Clone)"));
         Assert.True(Scene.Active("stage/floor/goal/block"));
         Assert.Equal(P.Switch, Game.Manager.GetParts(1, 5, 0).Parts);
+        var goal = Game.Manager.StageData.Stage[56].Goal;
+        Assert.Equal(Scene.Find("stage/floor/goal"), Game.Manager.GetParts(goal.x, goal.y, goal.h).Object);
     }
 
     // World 46: the ball comes in at 3,6 moving down on an empty board, the goal at 3,0.

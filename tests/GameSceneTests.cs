@@ -102,7 +102,7 @@ public class GameSceneTests
     [Fact]
     public void TunnelsPairByIdAndTheGateOpensOnceAllArePassed()
     {
-        Play.Start();
+        var host = Play.Start();
         Game.Open(50);
         var gm = Game.Manager;
         Assert.Equal(0, gm.IsTunnel(Define.FLOOR_X, 5, 0));
@@ -118,5 +118,12 @@ public class GameSceneTests
 
         gm.SetTunnelPos(1, ball);
         Assert.Equal((6, 5, Define.Direction.Left), (ball.X, ball.Y, ball.Dir));
+
+        // Reset dims the tunnels again, and the gate waits for them to be passed anew.
+        var plate = Scene.Find("stage/wall_left/tunnel0/mesh/plate").GetComponent<Renderer>().material;
+        Assert.Equal(new Color(0f, 0.6f, 1f).ToString(), plate.color.ToString());
+        host.Do("click Hud/Footer/Reset");
+        Assert.Equal((new Color(0f, 0.6f, 1f) * 0.5f).ToString(), plate.color.ToString());
+        Assert.Null(gm.GetGoal(4, 3, 0));
     }
 }
