@@ -102,10 +102,11 @@ public class FadeManager : Singleton<FadeManager>
 
             if (OnFinished != null)
             {
-                // The callback runs before it is cleared, so a new BlackIn or BlackOut started
-                // from inside it is replaced with null right after.
-                OnFinished();
+                // The callback is cleared before it runs, so a new BlackIn or BlackOut started
+                // from inside it keeps its own callback.
+                System.Action func = OnFinished;
                 OnFinished = null;
+                func();
             }
         }
     }

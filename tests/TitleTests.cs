@@ -19,5 +19,11 @@ public class TitleTests
         host.Do("wait 2");
         Assert.Equal("stage_select", Engine.SceneName);
         Assert.Equal(1, Play.Count("Audio: stop sound/bgm"));
+
+        // A fade started by a finished fade's callback keeps its own callback.
+        var chained = 0;
+        FadeManager.Instance.BlackOut(0.1f, () => FadeManager.Instance.BlackIn(0.1f, () => chained++));
+        host.Do("wait 0.5");
+        Assert.Equal(1, chained);
     }
 }
