@@ -147,7 +147,7 @@ public class Advertising
     }
 
     /// <summary>
-    /// Set only by the loaded event and cleared only on dismissal.
+    /// Set only by the loaded event and cleared on dismissal or expiry.
     /// </summary>
     private static bool _LoadedInterstitial;
 
@@ -163,6 +163,9 @@ public class Advertising
 
     private static void onInterstitialExpiredEvent(string str)
     {
+        // An expired ad can't be shown, so a new one is requested.
+        _LoadedInterstitial = false;
+        MoPub.requestInterstitialAd(Define.MOPUB_ID_INTERSTITIAL, string.Empty);
         Debug.Log("onInterstitialExpiredEvent");
     }
 

@@ -36,6 +36,8 @@ public class ProgressTests
         var host = Play.Start();
         Scene.SaveTutorialsDone();
         Scene.ToWorld(host, 1);
+        // An expired ad gives way to a new one, which the clear shows.
+        MoPub.ExpireInterstitialAd(Define.MOPUB_ID_INTERSTITIAL);
         host.Do("click Hud/Footer/PartsPanelSelect/Block", "cell 2 5", "click Hud/Footer/PartsPanelOperate/Decide", "click Hud/Footer/Start", "wait 2");
         Assert.True(Play.SaveFile().Stage[1].IsClear);
         Assert.True(Play.SaveFile().Stage[2].IsReleased);

@@ -11,6 +11,8 @@ public enum MoPubAdPosition
 
 public class MoPub
 {
+	static bool _LoadedInterstitial;
+
 	public static void createBanner(string adUnitId, MoPubAdPosition position)
 	{
 		Debug.Log("MoPub: banner " + adUnitId + " created at " + position + ", shown");
@@ -24,13 +26,33 @@ public class MoPub
 	public static void requestInterstitialAd(string adUnitId, string keywords)
 	{
 		Debug.Log("MoPub: interstitial " + adUnitId + " requested");
+		_LoadedInterstitial = true;
 		MoPubManager.RaiseLoaded(adUnitId);
 	}
 
+	/// <summary>
+	/// Shows the loaded interstitial; with none loaded (never, already shown or expired) nothing shows.
+	/// </summary>
 	public static void showInterstitialAd(string adUnitId)
 	{
+		if (!_LoadedInterstitial)
+		{
+			Debug.Log("MoPub: interstitial " + adUnitId + " not loaded");
+			return;
+		}
+		_LoadedInterstitial = false;
 		Debug.Log("MoPub: interstitial " + adUnitId + " shown");
 		MoPubManager.RaiseShownAndDismissed(adUnitId);
+	}
+
+	/// <summary>
+	/// The network lets the loaded interstitial expire, as it does after a while (a test's call).
+	/// </summary>
+	public static void ExpireInterstitialAd(string adUnitId)
+	{
+		_LoadedInterstitial = false;
+		Debug.Log("MoPub: interstitial " + adUnitId + " expired");
+		MoPubManager.RaiseExpired(adUnitId);
 	}
 }
 
@@ -60,6 +82,11 @@ public class MoPubManager
 	{
 		_Pending = _Loaded == null ? adUnitId : null;
 		if (_Loaded != null) _Loaded(adUnitId);
+	}
+
+	internal static void RaiseExpired(string adUnitId)
+	{
+		if (onInterstitialExpiredEvent != null) onInterstitialExpiredEvent(adUnitId);
 	}
 
 	internal static void RaiseShownAndDismissed(string adUnitId)
