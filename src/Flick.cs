@@ -29,6 +29,7 @@ public class Flick : MonoBehaviour
 
     bool _IsTouch = false;
     Vector3 _Pos;
+    float _Time;
 
     // Use this for initialization
     void Start()
@@ -58,6 +59,7 @@ public class Flick : MonoBehaviour
         }
 
         _Pos = Input.mousePosition;
+        _Time = Time.time;
         _IsTouch = true;
     }
 
@@ -78,9 +80,8 @@ public class Flick : MonoBehaviour
         float dis = Vector3.Distance(_Pos, Pos_2);
         int deg = getDeg(_Pos, Pos_2);
 
-        // Time.deltaTime is the last frame's length, not how long the touch lasted, so only swipe
-        // distance limits this in practice.
-        if (IsFlick(Time.deltaTime, dis))
+        // How long the touch lasted, from Down to now, limits this as well as swipe distance.
+        if (IsFlick(Time.time - _Time, dis))
         {
             // Rules are checked in order and only the first match is called, so overlapping ranges
             // favour earlier entries.

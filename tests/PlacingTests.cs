@@ -42,6 +42,12 @@ public class PlacingTests
 
         host.Do("swipe 540 200 840 200");
         Assert.Equal(90f, preview.transform.rotation.eulerAngles.y);
+        // A slow drag, held past FlickTime, is no flick.
+        Input.SetTouch(new Vector3(540f, 200f, 0f), true, false);
+        host.Do("wait 1");
+        Input.SetTouch(new Vector3(540f, 450f, 0f), false, true);
+        Host.Frames(1);
+        Assert.Equal(90f, preview.transform.rotation.eulerAngles.y);
         host.Do("click Hud/Footer/PartsPanelOperate/Cancel");
         Assert.False(Scene.Active("Hud/Footer/PartsPanelOperate"));
         Assert.False(Game.Manager.IsSetObject(3, 5, 0));

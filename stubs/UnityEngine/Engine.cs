@@ -79,6 +79,7 @@ namespace UnityEngine
         /// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI, then the end of the frame.</summary>
         public static void Frame()
         {
+            Time.time += Time.deltaTime;
             var live = Behaviours();
             foreach (var b in live)
             {
@@ -390,6 +391,9 @@ namespace UnityEngine
 
         /// <summary>A fixed 1/60 s, never above maximumDeltaTime.</summary>
         public static float deltaTime => Math.Min(1f / 60f, maximumDeltaTime);
+
+        /// <summary>The time at this frame's start: the sum of the frames' deltaTime.</summary>
+        public static float time { get; internal set; }
     }
 
     public static class Screen
