@@ -145,6 +145,7 @@ public class Clear : MonoBehaviour
 		// Resetting the timer here restarts the countdown from zero each time the wait panel is
 		// shown.
 		_Timer = 0f;
+		PlayButton.interactable = false;
 		TextWaiting.gameObject.SetActive(true);
 		TextComplate.gameObject.SetActive(false);
 

@@ -195,11 +195,13 @@ public class Hint : MonoBehaviour
 
 		AnswerTex = new Texture2D(Screen.width, height, TextureFormat.RGB24, false);
 		// ReadPixels reads from the active render texture, so RenderTexture.active must be set
-		// first; the source rect starts above the bottom bars.
-		AnswerTex.ReadPixels(new Rect(0, f + s + h, Screen.width, height), 0, 0);
+		// first; the source rect starts above the footer and ends below the stage number strip.
+		AnswerTex.ReadPixels(new Rect(0, f, Screen.width, height), 0, 0);
 		AnswerTex.Apply();
 
 		camera.targetTexture = null;
+		RenderTexture.active = null;
+		_RenderTex.Release();
 		Hud.enabled = true;
 	}
 

@@ -121,6 +121,11 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        /// <summary>Frees the texture's memory; nothing is held here.</summary>
+        public void Release()
+        {
+        }
     }
 
     public class Sprite : Object
