@@ -75,10 +75,10 @@ public class Flick : MonoBehaviour
             return;
         }
 
-        Vector3 Pos_2 = Input.mousePosition;
+        Vector3 endPos = Input.mousePosition;
 
-        float dis = Vector3.Distance(_Pos, Pos_2);
-        int deg = getDeg(_Pos, Pos_2);
+        float dis = Vector3.Distance(_Pos, endPos);
+        int deg = getDeg(_Pos, endPos);
 
         // How long the touch lasted, from Down to now, limits this as well as swipe distance.
         if (IsFlick(Time.time - _Time, dis))
@@ -100,9 +100,9 @@ public class Flick : MonoBehaviour
         _IsTouch = false;
     }
 
-    bool IsFlick(float deltaTime, float distance)
+    bool IsFlick(float duration, float distance)
     {
-        if (FlickTime < deltaTime)
+        if (FlickTime < duration)
         {
             return false;
         }
@@ -137,7 +137,7 @@ public class Flick : MonoBehaviour
     {
         // Atan2 of the reversed vector plus 180 gives degrees from 0 to 360: 0 for an upward
         // swipe, 90 for right, 180 for down and 270 for left.
-        return Mathf.RoundToInt(180 + Mathf.Atan2(a.x - b.x, a.y - b.y) * 57.29578f);
+        return Mathf.RoundToInt(180 + Mathf.Atan2(a.x - b.x, a.y - b.y) * Mathf.Rad2Deg);
     }
 
     bool IsTouchRange()
