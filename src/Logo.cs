@@ -14,7 +14,7 @@ public class Logo : MonoBehaviour
 	private void Update()
 	{
 		// The speed is in degrees per second; the negative z angle turns the logo clockwise.
-		float sA = Time.deltaTime * RotSpeed;
-		_Trans.Rotate(0f, 0f, -sA);
+		float angle = Time.deltaTime * RotSpeed;
+		_Trans.Rotate(0f, 0f, -angle);
 	}
 }
