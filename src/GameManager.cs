@@ -192,7 +192,7 @@ public class GameManager : Singleton<GameManager> {
 
         // Colours cycle through 8 values starting at stage 1: stage 1 gives 0, stage 8 gives 7 and
         // stage 9 gives 0 again.
-        StageColor = (Define.StageColor)((StageNo - 1) % 8);
+        StageColor = (Define.StageColor)((StageNo - 1) % (int)Define.StageColor.Max);
 
         // Builds the stage right away, so Floor, PartsList and the ball exist before any Start or
         // Update runs.
