@@ -707,8 +707,8 @@ public class GameManager : Singleton<GameManager> {
     {
         StageAsset.StageData setting_data = _CurrentStage;
 
-        GameObject Ball_Prefav = (GameObject)Resources.Load(Define.PATH_PREFAB_BALL);
-        GameObject obj = GameObject.Instantiate(Ball_Prefav, _PosBall,
+        GameObject ball_prefab = (GameObject)Resources.Load(Define.PATH_PREFAB_BALL);
+        GameObject obj = GameObject.Instantiate(ball_prefab, _PosBall,
             Quaternion.identity) as GameObject;
         obj.name = Define.GO_NAME_BALL;
 
@@ -1910,18 +1910,18 @@ public class GameManager : Singleton<GameManager> {
         // トンネルを通過済みか判定
         if(_OpenedGoal == false)
         {
-            bool ok = false;
+            bool not_passed = false;
 
             foreach( var tt in _Tunnel)
             {
                 if (tt.Flag == false)
                 {
-                    ok = true;
+                    not_passed = true;
                     break;
                 }
             }
 
-            if (ok == false)
+            if (not_passed == false)
             {
                 _GoalAnimation.Play();
                 _OpenedGoal = true;
@@ -2485,7 +2485,7 @@ public class GameManager : Singleton<GameManager> {
         int clear_num = 0;  // レビュークリア数
 
         bool is_release31 = Singleton<SaveManager>.Instance.Stage[31].IsReleased;
-        bool is_clear80 = Singleton<SaveManager>.Instance.BonusStage[bonus4].IsClear;
+        bool is_clear_bonus4 = Singleton<SaveManager>.Instance.BonusStage[bonus4].IsClear;
 
         bool open_popup = false;
 
@@ -2558,7 +2558,7 @@ public class GameManager : Singleton<GameManager> {
             {
                 index = 1;
             }
-            else if (!is_clear80 && Singleton<SaveManager>.Instance.BonusStage[bonus4].IsClear)
+            else if (!is_clear_bonus4 && Singleton<SaveManager>.Instance.BonusStage[bonus4].IsClear)
             {
                 index = 2;
             }
