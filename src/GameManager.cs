@@ -1385,8 +1385,7 @@ public class GameManager : Singleton<GameManager> {
 
                     // First() throws if PartsList has no entry of this kind, so a part can be
                     // moved only when its kind is listed for the stage.
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.HalfSlope);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.HalfSlope).First();
                     if (obj != null)
                     {
                         // Selects that list entry, so SelectParts and PartsPanelData report the
@@ -1412,8 +1411,7 @@ public class GameManager : Singleton<GameManager> {
                     half_block.OnGetDirection = () => { return onGetDirection(); };
                     half_block.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.HalfBlock);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.HalfBlock).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1437,8 +1435,7 @@ public class GameManager : Singleton<GameManager> {
                     arrow.OnGetDirection = () => { return onGetDirection(); };
                     arrow.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Arrow);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Arrow).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1462,8 +1459,7 @@ public class GameManager : Singleton<GameManager> {
                     slope.OnGetDirection = () => { return onGetDirection(); };
                     slope.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Slope);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Slope).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1487,8 +1483,7 @@ public class GameManager : Singleton<GameManager> {
                     block.OnGetDirection = () => { return onGetDirection(); };
                     block.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Block);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Block).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1512,8 +1507,7 @@ public class GameManager : Singleton<GameManager> {
                     elevator.OnGetDirection = () => { return onGetDirection(); };
                     elevator.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Elevator);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Elevator).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1537,8 +1531,7 @@ public class GameManager : Singleton<GameManager> {
                     conveyor.OnGetDirection = () => { return onGetDirection(); };
                     conveyor.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Dash);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Dash).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1562,8 +1555,7 @@ public class GameManager : Singleton<GameManager> {
                     light_block.OnGetDirection = () => { return onGetDirection(); };
                     light_block.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.LightBlock);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.LightBlock).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1587,8 +1579,7 @@ public class GameManager : Singleton<GameManager> {
                     bridge.OnGetDirection = () => { return onGetDirection(); };
                     bridge.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Bridge);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Bridge).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -1612,8 +1603,7 @@ public class GameManager : Singleton<GameManager> {
                     switcher.OnGetDirection = () => { return onGetDirection(); };
                     switcher.CheckEnableSet = checkEnableSet;
 
-                    var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Switch);
-                    var obj = _Parts.First();
+                    var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == Define.Parts.Switch).First();
                     if (obj != null)
                     {
                         _IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
@@ -2275,8 +2265,7 @@ public class GameManager : Singleton<GameManager> {
             // With no selection the index is -1, the list indexer throws, and None is returned.
             try
             {
-                var tmp = Singleton<GameManager>.Instance.PartsList[_IndexPartsList];
-                return tmp.parts;
+                return Singleton<GameManager>.Instance.PartsList[_IndexPartsList].parts;
             }
             catch
             {
@@ -2311,8 +2300,7 @@ public class GameManager : Singleton<GameManager> {
     {
         // First() throws when the kind is not in PartsList. Choosing the part that is already
         // selected keeps its preview.
-        var _Parts = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == parts);
-        var obj = _Parts.First();
+        var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == parts).First();
         if (_IndexPartsList == Singleton<GameManager>.Instance.PartsList.IndexOf(obj))
         {
             // 既に選ばれているパーツなら何もしない
