@@ -93,7 +93,7 @@ public class Hint : MonoBehaviour
 		// 事前に計算しておかないとずれたりする。
 		var h = AnswerTex.height;
 		Sprite spr = Sprite.Create(AnswerTex,
-					 new Rect(0f, 0f, (float)AnswerTex.width, (float)h),
+					 new Rect(0f, 0f, AnswerTex.width, h),
 					 new Vector2(0.5f, 0.5f));
 		Image.sprite = spr;
 

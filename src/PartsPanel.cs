@@ -114,7 +114,7 @@ public class PartsPanel : MonoBehaviour
 				var p = trans.anchoredPosition;
 				// The red marker moves to the target slot: param 0 gives x = 270, param 1 gives x
 				// = 450, 180 apart.
-				p.x = 90f + ((int)Singleton<TutorialManager>.Instance.CurrentParam + 1) * 180f;
+				p.x = 90f + (Singleton<TutorialManager>.Instance.CurrentParam + 1) * 180f;
 				trans.anchoredPosition = p;
 				_DisablePanel.SetActive(false);
 			} else if (_IsTutorialEnable && !IsTutorialTarget()) {
@@ -159,7 +159,7 @@ public class PartsPanel : MonoBehaviour
 	{
 		if (Singleton<TutorialManager>.Instance.IsTutorial
 			&& Singleton<TutorialManager>.Instance.CurrentCmd == TutorialCommand.Cmd.TapPanel) {
-			var idx = (int)Singleton<TutorialManager>.Instance.CurrentParam;
+			var idx = Singleton<TutorialManager>.Instance.CurrentParam;
 			// Only Block for param 0 and HalfBlock for param 1 are tutorial targets; every
 			// other part stays blocked.
 			if (Parts == Define.Parts.Block && idx == 0) {
