@@ -29,24 +29,24 @@ public class CustomScrollRect : ScrollRect
 		// スワイプ動作？
 		if (!s.OnScroll(eventData.pressPosition, eventData.position)) {
 			// 個別判定：ステージ開始、数字、解放ボタン
-			var b = false;
+			var isTap = false;
 			if (eventData.pointerEnter != null) {
 				// 解放ボタン
 				if (eventData.pointerEnter.name.Equals("release") && eventData.pointerEnter == TapGO) {
-					b = true;
+					isTap = true;
 				// ステージ開始＆数字
 				} else if (	eventData.pointerEnter.name.Equals("num") && 
 							eventData.pointerEnter.transform.parent.parent.gameObject == TapGO ) {
-					b = true;
+					isTap = true;
 				// ボーナスステージ
 				} else if (eventData.pointerEnter.name.Equals("bonus") && eventData.pointerEnter == TapGO) {
-					b = true;
+					isTap = true;
 				}
 			}
 
 			// ボタン選択
 			var trg = eventData.lastPress;
-			if (trg != null && b) {
+			if (trg != null && isTap) {
 				var btn = trg.GetComponent<Button>();
 				if (btn != null) {
 					// The click is forwarded only when the release stayed on the pressed target,
