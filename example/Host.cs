@@ -1,4 +1,4 @@
-// The host's commands, as design.md lists them: taps, pointer events and drags on UI objects,
+// The host's commands, as the README lists them: taps, pointer events and drags on UI objects,
 // touches and swipes on the screen, waits, the inspector (set, button) and a dump of the scene.
 using System;
 using System.Globalization;
